@@ -3,8 +3,8 @@ using System.Windows.Forms;
 using FendaLia.Clases;
 using System.Diagnostics;
 using System.IO;
-using AduanetCore.Clases;
-using AduanetCore.Pantallas;
+using GarvelixCore.Clases;
+using GarvelixCore.Pantallas;
 
 namespace FendaLia
 {

@@ -3,8 +3,8 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Xml.Schema;
 using System.Windows.Forms;
-using AduanetCore.Clases;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases;
+using GarvelixCore.Clases.DB;
 using System.Xml.XPath;
 
 

@@ -2,8 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
-using AduanetCore.Clases;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases;
+using GarvelixCore.Clases.DB;
 
 namespace FendaLia.Clases.Data
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using AduanetCore.Clases;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases;
+using GarvelixCore.Clases.DB;
 using System.Data;
 using System.Xml;
 using System.IO;

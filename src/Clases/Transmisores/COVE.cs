@@ -6,9 +6,9 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Windows.Forms;
-using AduanetCore.Clases;
-using AduanetCore.AduanetWS;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases;
+using GarvelixCore.GarvelixWS;
+using GarvelixCore.Clases.DB;
 using System.IO;
 using System.Xml.XPath;
 using System.Reflection;
@@ -24,7 +24,7 @@ namespace FendaLia.Clases.Transmisores
         public static void Enviar(Archivo tmpArchivo)
         {
            
-            aduanetm3 ws = new aduanetm3(WebServiceConfig.ServicioURL+WebServiceConfig.Token);
+            garvelixm3 ws = new garvelixm3(WebServiceConfig.ServicioURL+WebServiceConfig.Token);
             
             String respText = "";
             
@@ -62,7 +62,7 @@ namespace FendaLia.Clases.Transmisores
                     // it, so it is not picked up again.
                     tmpArchivo.Finalizado = true;
                     tmpArchivo.Porcentaje = 100;
-                    Data.tblArchivos dbArchivos = new tblArchivos(AduanetCore.Clases.DB.DBInfo.EvriRiaConnectionString);
+                    Data.tblArchivos dbArchivos = new tblArchivos(GarvelixCore.Clases.DB.DBInfo.EvriRiaConnectionString);
                     // Only "9600" writes the file to the database. An empty reply left by a failed
                     // call, or any code not listed, shows no notification.
                     switch (respText)
@@ -118,7 +118,7 @@ namespace FendaLia.Clases.Transmisores
                         {
                             tmpArchivo.Finalizado = true;
                             tmpArchivo.Porcentaje = 100;
-                            Data.tblArchivos dbArchivos = new tblArchivos(AduanetCore.Clases.DB.DBInfo.EvriRiaConnectionString);
+                            Data.tblArchivos dbArchivos = new tblArchivos(GarvelixCore.Clases.DB.DBInfo.EvriRiaConnectionString);
                             XElement elemento = XML.CrearXML(tmpArchivo, "insert");
                             dbArchivos.xml(elemento);
                             Notifications.Add(NotificationType.Success, tmpArchivo.Nombre_archivo + " : Ha sido ingresado");

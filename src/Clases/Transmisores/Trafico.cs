@@ -1,10 +1,10 @@
 using System;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using AduanetCore.Clases;
-using AduanetCore.AduanetWS;
+using GarvelixCore.Clases;
+using GarvelixCore.GarvelixWS;
 using System.Windows.Forms;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases.DB;
 using System.IO;
 using FendaLia.Clases.Data;
 using FendaLia;
@@ -22,7 +22,7 @@ namespace FendaLia.Clases.Transmisores
             // Set only after a call returns without throwing, so files with any other SubTipo, or
             // failed calls, are neither recorded nor answered.
             Boolean tmpTransmite = false;
-            aduanetm3 ws = new aduanetm3(WebServiceConfig.ServicioURL + WebServiceConfig.Token);
+            garvelixm3 ws = new garvelixm3(WebServiceConfig.ServicioURL + WebServiceConfig.Token);
 
             String respText = "";
 

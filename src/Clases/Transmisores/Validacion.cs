@@ -1,12 +1,12 @@
 using System;
 using System.IO;
-using AduanetCore.Clases;
-using AduanetCore.AduanetWS;
+using GarvelixCore.Clases;
+using GarvelixCore.GarvelixWS;
 using FendaLia.Clases.Data;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Schema;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases.DB;
 
 namespace FendaLia.Clases.Transmisores
 {
@@ -18,7 +18,7 @@ namespace FendaLia.Clases.Transmisores
     {
         public static void Enviar(Archivo tmpArchivo)
         {
-            aduanetm3 ws = new aduanetm3(WebServiceConfig.ServicioURL + WebServiceConfig.Token);
+            garvelixm3 ws = new garvelixm3(WebServiceConfig.ServicioURL + WebServiceConfig.Token);
 
             String respText = "";
 
