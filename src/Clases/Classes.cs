@@ -173,7 +173,7 @@ namespace FendaLia.Clases
             if (tmpArchivo.Nombre_archivo == "" && tmpArchivo.Dia_juliano == "0")
                 return false;
 
-            bool transmition = tipoTransmision == TipoTransmision.Transmition ? true : false;
+            bool transmition = tipoTransmision == TipoTransmision.Automatico ? true : false;
 
             //VALIDO SI EL NOMBRE DEL ARCHIVO CONTIENE EL DÍA CORRESPONDIENTE PARA LUEGO VALIDAR LOS BITS (m,n,e,d,x,s)
 

@@ -1,5 +1,5 @@
-using AduanetCore.Clases;
-using AduanetCore.Clases.DB;
+using GarvelixCore.Clases;
+using GarvelixCore.Clases.DB;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -148,6 +148,14 @@ namespace FendaLia.Clases.Data {
                 return null;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Los transmisores pasan el XElement de XML.CrearXML; se procesa como su texto.
+        /// </summary>
+        public Response xml(System.Xml.Linq.XElement elemento)
+        {
+            return xml(elemento.ToString());
         }
 
         /// <summary>
