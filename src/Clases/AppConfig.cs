@@ -229,8 +229,6 @@ namespace FendaLia.Clases
         {
             get
             {
-                // This key is not in the constructor's seeding list, so it exists only after this
-                // getter has run once. Until then, the setter's indexer finds no entry.
                 if (Config.AppSettings.Settings["chk_Imagen"] == null)
                     Config.AppSettings.Settings.Add("chk_Imagen", false.ToString());
                 return bool.Parse(Config.AppSettings.Settings["chk_Imagen"].Value);
@@ -559,8 +557,6 @@ namespace FendaLia.Clases
         {
             get
             {
-                // Not seeded by the constructor, so the key exists only after this getter has run
-                // once.
                 if (Config.AppSettings.Settings["ModoManual"] == null)
                     Config.AppSettings.Settings.Add("ModoManual", false.ToString());
                 return bool.Parse(Config.AppSettings.Settings["ModoManual"].Value);
@@ -617,6 +613,10 @@ namespace FendaLia.Clases
                     Config.AppSettings.Settings.Add("chk_Trafico", false.ToString());
                 if (Config.AppSettings.Settings["chk_muf"] == null)
                     Config.AppSettings.Settings.Add("chk_muf", false.ToString());
+                if (Config.AppSettings.Settings["chk_Imagen"] == null)
+                    Config.AppSettings.Settings.Add("chk_Imagen", false.ToString());
+                if (Config.AppSettings.Settings["ModoManual"] == null)
+                    Config.AppSettings.Settings.Add("ModoManual", false.ToString());
                 if (Config.AppSettings.Settings["OcultarAlMinimizar"] == null)
                     Config.AppSettings.Settings.Add("OcultarAlMinimizar", false.ToString());
                 if (Config.AppSettings.Settings["AutoInicio"] == null)
