@@ -133,10 +133,8 @@ namespace FendaLia.Clases
                         if (WebServiceConfig.EsAAA)
                         {
                             // Only files ending in the current Julian day, created from ten days
-                            // back through today, are taken. The lower bound compares against
-                            // DateTime.Now, which still carries the time of day, so the earliest
-                            // day can drop files created earlier in that day.
-                            files = di.GetFiles("*" + AppConfig.DiaJuliano).Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10)).ToList();
+                            // back through today, are taken. Both bounds compare whole dates.
+                            files = di.GetFiles("*" + AppConfig.DiaJuliano).Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10)).ToList();
                         }
                         else
                         {
@@ -144,14 +142,14 @@ namespace FendaLia.Clases
                             // Union removes duplicates only by FileInfo reference, and each
                             // GetFiles call creates new objects, so a file that matches two
                             // patterns can be listed twice.
-                            files = di.GetFiles("*" + AppConfig.DiaJuliano).Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10)).Union
-                                      (di.GetFiles("*.xml").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.pdf").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.jpg").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.jpe").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.gif").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.png").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).Union
-                                      (di.GetFiles("*.bmp").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.AddDays(-10))).ToList();
+                            files = di.GetFiles("*" + AppConfig.DiaJuliano).Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10)).Union
+                                      (di.GetFiles("*.xml").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.pdf").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.jpg").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.jpe").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.gif").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.png").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).Union
+                                      (di.GetFiles("*.bmp").Where(p => p.CreationTime.Date <= DateTime.Now.Date && p.CreationTime.Date >= DateTime.Now.Date.AddDays(-10))).ToList();
                         }
 
                         foreach (FileInfo f in files)
