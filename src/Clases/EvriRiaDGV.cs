@@ -27,7 +27,11 @@ namespace FendaLia.Clases
 
         #region PROPERTIES
         public string TipoArchivo { get; set; }
-        public TipoGrid Tipo { get; set; }
+        private TipoGrid tipo;
+        /// <summary>
+        /// Al cambiar el tipo se vuelve a llenar el menú, para que las columnas marcadas sean las de este grid.
+        /// </summary>
+        public TipoGrid Tipo { get { return tipo; } set { tipo = value; ContexMenu.Items.Clear(); LlenarMenu(); } }
 
         /// <summary>
         /// Each entry is { column Name, menu text }. The Name must match a grid column and the
@@ -80,8 +84,7 @@ namespace FendaLia.Clases
             ContexMenu = new ContextMenuStrip();
             ContexMenu.Opening += Menu_Opening;
             
-            // LlenarMenu runs inside the constructor, before any caller can set Tipo, so the
-            // initial check marks are read with Tipo at its default value.
+            // Check marks follow the default Tipo here; setting Tipo fills the menu again.
             LlenarMenu();
             
             ContextMenuStrip = ContexMenu; 
@@ -265,7 +268,7 @@ namespace FendaLia.Clases
             Mail mail = new Mail();
             mail.To = "soporte@soporte.example";
             mail.Subject = "EvriRia - Problemas con respuesta de archivo " + arc.Nombre_archivo;
-            mail.SmtpClient = "203.0.113.49";
+            mail.SmtpClient = Properties.Settings.Default.SoporteSMTP;
             mail.Body += "<p>"
                       + "<b>Nombre de archivo : </b>" + arc.Nombre_archivo + "</br>"
                       + "<b>Fecha / Hora de transmisión : </b>" + arc.Fecha_transmitido.ToString() + "</br>"
@@ -284,8 +287,7 @@ namespace FendaLia.Clases
             tblArchivos archivos = new tblArchivos(DBInfo.EvriRiaConnectionString);
 
             // Each selected file is reset to 80%, unfinished and without error, then written
-            // through XML.CrearXML with "update". The grid reloads once per row, which rebinds
-            // DataSource while SelectedRows is being enumerated.
+            // through XML.CrearXML with "update". The grid reloads once, after the loop.
             foreach (DataGridViewRow row in SelectedRows)
             {
                 Archivo arc = (Archivo)row.DataBoundItem;
@@ -295,10 +297,10 @@ namespace FendaLia.Clases
                 arc.ConError = false;
 
                 archivos.xml(XML.CrearXML(arc, "update"));
-
-                //Actualizar
-                mnuActualizarGrid_Click(this, new EventArgs());
             }
+
+            //Actualizar
+            mnuActualizarGrid_Click(this, new EventArgs());
 
         }
 
