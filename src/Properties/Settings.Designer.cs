@@ -66,5 +66,34 @@ namespace FendaLia.Properties {
                 return ((string)(this["EvriRia_Finkok_Demo_Cancelacion_CancelSOAP"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://facturacion.finkok.com/servicios/soap/stamp.wsdl")]
+        public string EvriRia_Finkok_Timbrado_StampSOAP {
+            get {
+                return ((string)(this["EvriRia_Finkok_Timbrado_StampSOAP"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://facturacion.finkok.com/servicios/soap/cancel.wsdl")]
+        public string EvriRia_Finkok_Cancelacion_CancelSOAP {
+            get {
+                return ((string)(this["EvriRia_Finkok_Cancelacion_CancelSOAP"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("203.0.113.49")]
+        public string SoporteSMTP {
+            get {
+                return ((string)(this["SoporteSMTP"]));
+            }
+        }
     }
 }

@@ -171,8 +171,9 @@ namespace FendaLia.TFD
             RFC_Solicitante = AppConfig.TFD_RFCSolicitante;
             UpdateFile = AppConfig.TFD_UpdateFile;
             // Subscribes to the shared Notifications event. Its handler writes into
-            // lstNotificaciones.
+            // lstNotificaciones, so it lets go when the form closes.
             Notifications.AddNotification += new EventHandler<NotificationEventArgs>(this.Notifications_AddNotification_TFD);
+            this.FormClosed += (s, ev) => Notifications.AddNotification -= this.Notifications_AddNotification_TFD;
             ListaErroresValidacionXML = new List<string>();
             EventLog = new List<string>();
             Conexion = new dbManager(DBInfo.EvriRiaConnectionString);
@@ -201,8 +202,8 @@ namespace FendaLia.TFD
             else
             {
                 Contraseña = "<FINKOK_PASSWORD>";
-                ServicioStamp.Url = "https://facturacion.finkok.com/servicios/soap/stamp.wsdl";
-                ServicioCancel.Url = "https://facturacion.finkok.com/servicios/soap/cancel.wsdl";
+                ServicioStamp.Url = Properties.Settings.Default.EvriRia_Finkok_Timbrado_StampSOAP;
+                ServicioCancel.Url = Properties.Settings.Default.EvriRia_Finkok_Cancelacion_CancelSOAP;
             }
         }
 
