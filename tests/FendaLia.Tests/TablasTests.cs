@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using FendaLia.Clases;
+using FendaLia.Clases.Data;
+using GarvelixCore.Clases;
+using GarvelixCore.Clases.DB;
+using Xunit;
+
+namespace FendaLia.Tests
+{
+    /// <summary>Las tablas de EvriRia.mdb como las usan los trabajos, sobre el sustituto de Jet.</summary>
+    public class TablasTests
+    {
+        public TablasTests()
+        {
+            Entorno.BaseNueva();
+            AppConfig.DiaJuliano = Entorno.DiaJuliano;
+        }
+
+        [Fact]
+        public void Rutas_alta_cambio_y_baja()
+        {
+            var rutas = new tblRutas(DBInfo.EvriRiaConnectionString);
+            Ruta r = Entorno.RutaNueva("tablas");
+            Assert.Contains(rutas.getRutasActivas(), x => x.ID == r.ID && x.RutaOut == r.RutaOut && x.ActivaIn);
+
+            r.Descripcion = "Aduana 240";
+            r.RutaIn = "/tmp/respuestas";
+            rutas.xml(XML.CrearXML(r, "update").ToString());
+            Ruta leida = rutas.getRuta(r.ID);
+            Assert.Equal("Aduana 240", leida.Descripcion);
+            Assert.Equal("/tmp/respuestas", leida.RutaIn);
+            Assert.Equal("010", leida.Prevalidador);
+
+            rutas.xml(XML.CrearXML(r, "delete").ToString());
+            Assert.Null(rutas.getRuta(r.ID));
+            Assert.Empty(rutas.getRutasActivas());
+        }
+
+        [Fact]
+        public void Archivo_alta_actualizacion_y_consultas()
+        {
+            Ruta r = Entorno.RutaNueva("tablas");
+            var archivos = new tblArchivos(DBInfo.EvriRiaConnectionString);
+            var a = new Archivo { Nombre_archivo = "m3070001." + Entorno.DiaJuliano, Tipo_archivo = "pedimento", IdRuta = r.ID, Ruta = r,
+                Año = DateTime.Now.Year, Dia_juliano = Entorno.DiaJuliano, clave_prevalidador = "010", Aduana = "240" };
+            Assert.False(archivos.xml(XML.CrearXML(a, "insert")).Error);
+            Assert.True(archivos.Transmitido(a.Nombre_archivo, a.Año, r.ID));
+
+            Archivo leido = archivos.getTransmitidos().Single();
+            Assert.Equal("0 min.", leido.Tiempo);
+            Assert.Equal(r.RutaOut, leido.Ruta.RutaOut);
+            Assert.Single(archivos.getNoFinalizados());
+
+            leido.Respuesta_CAAAREM = "m3070001.val";
+            leido.Respuesta_CAAAREM_fecha = leido.Fecha_transmitido.AddMinutes(7).ToString("yyyy-MM-dd HH:mm:ss");
+            leido.Finalizado = true;
+            archivos.xml(XML.CrearXML(leido, "update"));
+
+            Assert.Equal("7 min.", archivos.getTransmitidos("pedimento").Single().Tiempo);
+            Assert.Empty(archivos.getTransmitidos("bancos"));
+            Assert.Empty(archivos.getNoFinalizados());
+            string hoy = DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.Single(archivos.getRangoFechas(hoy, hoy));
+            Assert.Empty(archivos.getRangoFechas(DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+        }
+
+        [Fact]
+        public void Facturacion_crea_su_tabla_e_inserta_con_el_ultimo_id()
+        {
+            var facturas = new tblFacturacion(DBInfo.EvriRiaConnectionString);
+            Assert.True(facturas.TableExist("Facturas"));
+            facturas.insert("ABC123", "a.xml");
+            int primero = facturas.Id;
+            facturas.insert("DEF456", "b.xml");
+            Assert.Equal(primero + 1, facturas.Id);
+            Assert.True(facturas.ExisteArchivo("ABC123"));
+            Assert.False(facturas.ExisteArchivo("000000"));
+        }
+
+        [Fact]
+        public void Consulta_fallida_da_Error_sin_RecordSet()
+        {
+            Response r = new dbManager(DBInfo.EvriRiaConnectionString).Query("SELECT * FROM NoExiste");
+            Assert.True(r.Error);
+            Assert.Null(r.RecordSet);
+        }
+    }
+}
