@@ -140,5 +140,13 @@ namespace FendaLia.Tests
             Assert.Equal("201", fila["TFD_statusCode"].ToString());
             Assert.True((bool)fila["Cancelada"]);
         }
+
+        [Fact]
+        public void Cerrado_el_formulario_las_notificaciones_no_lo_alcanzan()
+        {
+            frmTFD forma = Abrir();
+            forma.Close();
+            GarvelixCore.Clases.Notifications.Add(GarvelixCore.Clases.NotificationType.Error, "Error al transmitir");
+        }
     }
 }
