@@ -63,11 +63,20 @@ namespace FendaLia.Tests
         [Fact]
         public void El_menu_de_columnas_del_historial_marca_las_columnas_del_historial()
         {
+            string[] transmitidos = AppConfig.ColumnasGridArchivosTransmitidos, historial = AppConfig.ColumnasGridHistorial;
             AppConfig.ColumnasGridArchivosTransmitidos = new[] { "Nombre_archivo" };
             AppConfig.ColumnasGridHistorial = new[] { "Nombre_archivo", "Idra" };
-            var grid = new EvriRiaDGV { Tipo = TipoGrid.Historial };
-            var columnas = (ToolStripMenuItem)grid.ContextMenuStrip.Items["mnuColumnas"];
-            Assert.True(((ToolStripMenuItem)columnas.DropDownItems["Idra"]).Checked);
+            try
+            {
+                var grid = new EvriRiaDGV { Tipo = TipoGrid.Historial };
+                var columnas = (ToolStripMenuItem)grid.ContextMenuStrip.Items["mnuColumnas"];
+                Assert.True(((ToolStripMenuItem)columnas.DropDownItems["Idra"]).Checked);
+            }
+            finally
+            {
+                AppConfig.ColumnasGridArchivosTransmitidos = transmitidos;
+                AppConfig.ColumnasGridHistorial = historial;
+            }
         }
 
         [Fact]
