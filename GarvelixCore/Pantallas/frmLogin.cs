@@ -20,7 +20,7 @@ namespace GarvelixCore.Pantallas
             string usuario = txtUsuario.Text.Trim(), idra = txtIDRA.Text.Trim();
             if (usuario == "" || txtContrasena.Text == "" || idra == "")
             {
-                MessageBox.Show("Proporcione usuario, contraseña e IDRA.", "Datos incompletos", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Avisar("Proporcione usuario, contraseña e IDRA.", "Datos incompletos", MessageBoxIcon.Warning);
                 return;
             }
             string token;
@@ -32,7 +32,7 @@ namespace GarvelixCore.Pantallas
             }
             catch (Exception ex)
             {
-                MessageBox.Show("No se pudo conectar con el servicio: " + ex.Message, "Error de conexión", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Avisar("No se pudo conectar con el servicio: " + ex.Message, "Error de conexión", MessageBoxIcon.Error);
                 return;
             }
             finally
@@ -42,7 +42,7 @@ namespace GarvelixCore.Pantallas
             // Un token vacío significa que el servicio rechazó los datos.
             if (String.IsNullOrEmpty(token))
             {
-                MessageBox.Show("Usuario, contraseña o IDRA incorrectos.", "Acceso denegado", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Avisar("Usuario, contraseña o IDRA incorrectos.", "Acceso denegado", MessageBoxIcon.Warning);
                 txtContrasena.Clear();
                 txtContrasena.Focus();
                 return;
@@ -51,6 +51,13 @@ namespace GarvelixCore.Pantallas
             WebServiceConfig.IDRA = idra;
             WebServiceConfig.Token = token;
             DialogResult = DialogResult.OK;
+        }
+
+        // Mono: un MessageBox abierto al oprimir Enter recibe el carácter de esa tecla y falla; el
+        // aviso se muestra ya procesada la tecla.
+        private void Avisar(string texto, string titulo, MessageBoxIcon icono)
+        {
+            BeginInvoke(new MethodInvoker(() => MessageBox.Show(this, texto, titulo, MessageBoxButtons.OK, icono)));
         }
 
         private void btnSalir_Click(object sender, EventArgs e)
