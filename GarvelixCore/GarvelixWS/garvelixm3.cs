@@ -42,16 +42,6 @@ namespace GarvelixCore.GarvelixWS
             return (string)Invoke("getDiaJuliano", new object[] { fecha })[0];
         }
 
-        public IAsyncResult BegingetDiaJuliano(string fecha, AsyncCallback callback, object asyncState)
-        {
-            return BeginInvoke("getDiaJuliano", new object[] { fecha }, callback, asyncState);
-        }
-
-        public string EndgetDiaJuliano(IAsyncResult asyncResult)
-        {
-            return (string)EndInvoke(asyncResult)[0];
-        }
-
         public void getDiaJulianoAsync(string fecha)
         {
             getDiaJulianoAsync(fecha, null);
@@ -71,11 +61,6 @@ namespace GarvelixCore.GarvelixWS
                 InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
                 getDiaJulianoCompleted(this, new getDiaJulianoCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
-        }
-
-        public new void CancelAsync(object userState)
-        {
-            base.CancelAsync(userState);
         }
 
         [SoapDocumentMethod(A + "getSaviHostname", RequestNamespace = N, ResponseNamespace = N, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
