@@ -175,6 +175,8 @@ namespace Servicios
         static string[] Buscar(string nombre, string aduana, out Analisis an)
         {
             an = null;
+            // Mientras exista <datos>/respuestas_pendientes el prevalidador y la aduana aún no contestan.
+            if (File.Exists(Path.Combine(Programa.Datos, "respuestas_pendientes"))) return null;
             foreach (string[] c in Recibidos().Reverse().Where(c => c[1] == nombre))
             {
                 an = Analizar(nombre, File.ReadAllText(Programa.Ruta("validacion", c[4])));
