@@ -4,6 +4,12 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build FendaLia.sln -nologo -v q
 salida=$(mktemp)
+# Las pruebas usan las carpetas de datos del programa: se respaldan y se devuelven al terminar.
+respaldo=$(mktemp -d)
+carpetas="/usr/share/GarvelixAppsData ${XDG_DATA_HOME:-$HOME/.local/share}/GarvelixAppsData"
+for c in $carpetas; do [ -d "$c" ] && mkdir -p "$respaldo$c" && cp -a "$c/." "$respaldo$c/"; done
+restaurar() { for c in $carpetas; do rm -rf "$c"; [ -d "$respaldo$c" ] && mkdir -p "$c" && cp -a "$respaldo$c/." "$c/"; done; rm -rf "$respaldo"; }
+trap restaurar EXIT
 set +e
 MONO_IOMAP=all xvfb-run -a dotnet test FendaLia.sln --no-build -nologo 2>&1 | tee "$salida"
 rc=${PIPESTATUS[0]}
