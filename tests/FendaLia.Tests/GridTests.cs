@@ -26,10 +26,10 @@ namespace FendaLia.Tests
             archivos = new tblArchivos(DBInfo.EvriRiaConnectionString);
         }
 
-        void Alta(string nombre, bool finalizado, bool error, int intentos)
+        void Alta(string nombre, bool finalizado, bool error, int intentos, string tipo = "pedimento")
         {
             archivos.xml(XML.CrearXML(new Archivo { Nombre_archivo = nombre, Finalizado = finalizado, ConError = error, IntentosRespuesta = intentos,
-                Tipo_archivo = "pedimento", IdRuta = ruta.ID, Ruta = ruta, Año = DateTime.Now.Year, Dia_juliano = Entorno.DiaJuliano, clave_prevalidador = "010" }, "insert"));
+                Tipo_archivo = tipo, IdRuta = ruta.ID, Ruta = ruta, Año = DateTime.Now.Year, Dia_juliano = Entorno.DiaJuliano, clave_prevalidador = "010" }, "insert"));
         }
 
         static EvriRiaDGV Grid()
@@ -47,6 +47,7 @@ namespace FendaLia.Tests
             Alta("terminado", true, false, 1);
             Alta("con_error", true, true, 1);
             Alta("en_espera", false, false, 10);
+            Alta("e3070011." + Entorno.DiaJuliano, true, false, 1, "bancos");
             EvriRiaDGV grid = Grid();
             grid.DataSource = archivos.getTransmitidos();
             Func<string, Color> barra = n => ((DataGridViewProgressCell)grid.Rows.Cast<DataGridViewRow>()
@@ -55,9 +56,10 @@ namespace FendaLia.Tests
             Assert.Equal(Color.OrangeRed, barra("con_error"));
             Assert.Equal(Color.Yellow, barra("en_espera"));
 
-            grid.TipoArchivo = "bancos";
+            // El filtro toma la llave de la lista de tipos; el tipo guardado viene del servicio.
+            grid.TipoArchivo = Archivo.getTiposDeArchivos().Single(t => t.Nombre_archivo.StartsWith("Bancos")).Tipo_archivo;
             Entorno.Privado(grid, "mnuActualizarGrid_Click", grid, EventArgs.Empty);
-            Assert.Equal(0, grid.RowCount);
+            Assert.Equal("e3070011." + Entorno.DiaJuliano, grid.Rows.Cast<DataGridViewRow>().Single().Cells["Nombre_archivo"].Value);
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace FendaLia.Clases.Data
             Tipos.Add(new Archivo("Pedimento Complementario Rectificación (CT)", "r1complementario"));
             Tipos.Add(new Archivo("Carta Cupo (A4)", "cartascupo"));
             Tipos.Add(new Archivo("Carta Cupo Rectificación (A4)", "r1cartascupo"));
-            Tipos.Add(new Archivo("Bancos (Pago Referenciado PECE)", "pece"));
+            Tipos.Add(new Archivo("Bancos (Pago Referenciado PECE)", "bancos"));
             Tipos.Add(new Archivo("SAGARPA", "sagarpa"));
             Tipos.Add(new Archivo("Aviso de Traslado", "avisos"));
             Tipos.Add(new Archivo("Bodegas", "bodegas"));
