@@ -113,7 +113,8 @@ namespace FendaLia
             XElement datos = XML.CrearXML(ruta, operacion);
             foreach (XElement activa in datos.Descendants().Where(d => d.Value == "False"))
                 activa.Value = "";
-            Response r = tabla.xml(datos.ToString());
+            // tblRutas.xml se queda con el ID de la fila: con su propia tabla, CargarRutas sigue leyendo todas.
+            Response r = new tblRutas(DBInfo.EvriRiaConnectionString).xml(datos.ToString());
             if (r == null || r.Error)
                 MessageBox.Show("No se pudo guardar la ruta. " + (r == null ? "" : r.Mensaje), "Rutas", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             CargarRutas();

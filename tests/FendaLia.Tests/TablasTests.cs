@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using FendaLia.Clases;
 using FendaLia.Clases.Data;
 using GarvelixCore.Clases;
@@ -18,23 +19,45 @@ namespace FendaLia.Tests
         }
 
         [Fact]
-        public void Rutas_alta_cambio_y_baja()
+        public void Rutas_alta_cambio_y_baja_desde_la_configuracion()
         {
             var rutas = new tblRutas(DBInfo.EvriRiaConnectionString);
-            Ruta r = Entorno.RutaNueva("tablas");
-            Assert.Contains(rutas.getRutasActivas(), x => x.ID == r.ID && x.RutaOut == r.RutaOut && x.ActivaIn);
+            Entorno.RutaNueva("otra");
+            var forma = new frmConfiguracion();
+            forma.Show();
+            var grid = (DataGridView)Entorno.Privado(forma, "dgvRutas");
+            Func<string, TextBox> campo = n => (TextBox)Entorno.Privado(forma, n);
+            Action<string> boton = n => Entorno.Privado(forma, n, forma, EventArgs.Empty);
+            Action<int> seleccionar = id => grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>()
+                .Single(f => Convert.ToInt32(f.Cells["ID"].Value) == id).Cells["Descripcion"];
 
-            r.Descripcion = "Aduana 240";
-            r.RutaIn = "/tmp/respuestas";
-            rutas.xml(XML.CrearXML(r, "update").ToString());
+            campo("txtDescripcion").Text = "tablas";
+            campo("txtRutaOut").Text = "/tmp/fendalia-tablas";
+            boton("btnAgregar_Click");
+            Ruta r = rutas.getRuta("/tmp/fendalia-tablas");
+            Assert.Contains(rutas.getRutasActivas(), x => x.ID == r.ID);
+            Assert.Equal(2, grid.Rows.Count);
+
+            seleccionar(r.ID);
+            campo("txtDescripcion").Text = "Aduana 240";
+            campo("txtRutaIn").Text = "/tmp/respuestas";
+            boton("btnModificar_Click");
             Ruta leida = rutas.getRuta(r.ID);
             Assert.Equal("Aduana 240", leida.Descripcion);
             Assert.Equal("/tmp/respuestas", leida.RutaIn);
             Assert.Equal("010", leida.Prevalidador);
+            Assert.Equal(2, grid.Rows.Count);
 
-            rutas.xml(XML.CrearXML(r, "delete").ToString());
+            // La confirmación de Eliminar (en Mono, un formulario modal) se contesta con Sí.
+            var contestar = new Timer { Interval = 100 };
+            contestar.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Modal) f.DialogResult = DialogResult.Yes; };
+            contestar.Start();
+            seleccionar(r.ID);
+            boton("btnEliminar_Click");
+            contestar.Stop();
             Assert.Null(rutas.getRuta(r.ID));
-            Assert.Empty(rutas.getRutasActivas());
+            Assert.Equal(1, grid.Rows.Count);
+            forma.Close();
         }
 
         [Fact]
