@@ -41,7 +41,9 @@ namespace FendaLia
             tmrEstado_Tick(this, EventArgs.Empty);
             RefrescarGrid();
             ConsultarServicio();
-            bwNoticias.RunWorkerAsync();
+            // En Mono, restaurar desde la bandeja recrea la ventana y vuelve a llamar a Load.
+            lstNoticias.Items.Clear();
+            if (!bwNoticias.IsBusy) bwNoticias.RunWorkerAsync();
         }
 
         private void frmPrincipal_FormClosed(object sender, FormClosedEventArgs e)
