@@ -185,18 +185,22 @@ namespace FendaLia.Clases
         }
 
         /// <summary>
-        /// Each matched URL is replaced everywhere it appears in the message. A URL that appears
-        /// twice is matched twice, and the second pass wraps text that is already inside an anchor
-        /// again.
+        /// An empty or missing address, such as a user with no website, gives null.
+        /// </summary>
+        private static Uri ReadUri(XContainer element, string key)
+        {
+            string url = ReadSafe(element, key);
+            return url == "" ? null : new Uri(url);
+        }
+
+        /// <summary>
+        /// The message is HTML-encoded first, so its own markup shows as text. Each URL is then
+        /// wrapped once, where it stands.
         /// </summary>
         private string ReplaceUrlsWithAnchors(string message)
         {  
-            MatchCollection matches = Regex.Matches(message, @"(http|https):\/\/[\w\-_]+(\.[\w\-_]+)+([\w\-\.,@?^=%&amp;:/~\+#]*[\w\-\@?^=%&amp;/~\+#])?");
-            foreach (var match in matches)
-            {
-                message = message.Replace(match.ToString(), String.Format(_culture, "<a href=\"{0}\">{0}</a>", match));
-            }
-            return message;
+            return Regex.Replace(WebUtility.HtmlEncode(message), @"(http|https):\/\/[\w\-_]+(\.[\w\-_]+)+([\w\-\.,@?^=%&amp;:/~\+#]*[\w\-\@?^=%&amp;/~\+#])?",
+                match => String.Format(_culture, "<a href=\"{0}\">{0}</a>", match));
         }
 
         /// <summary>
@@ -211,8 +215,8 @@ namespace FendaLia.Clases
                                    Name = ReadSafe(d, "name"),
                                    ScreenName = ReadSafe(d, "screen_name"),
                                    Description = ReadSafe(d, "description"),
-                                   ProfileImageUrl = new Uri(ReadSafe(d, "profile_image_url")),
-                                   Url = new Uri(ReadSafe(d, "url")),
+                                   ProfileImageUrl = ReadUri(d, "profile_image_url"),
+                                   Url = ReadUri(d, "url"),
                                    Protected = ReadSafe(d, "protected"),
                                    FollowersCount = ReadSafe(d, "followers_count"),
                                    ProfileBackgroundColor = ReadSafe(d, "profile_background_color"),
@@ -225,7 +229,7 @@ namespace FendaLia.Clases
                                    FavouritesCount = ReadSafe(d, "favourites_count"),
                                    UtcOffset = ReadSafe(d, "utc_offset"),
                                    TimeZone = ReadSafe(d, "time_zone"),
-                                   ProfileBackgroundImageUrl = new Uri(ReadSafe(d, "profile_background_image_url")),
+                                   ProfileBackgroundImageUrl = ReadUri(d, "profile_background_image_url"),
                                    ProfileBackgroundTile = ReadSafe(d, "profile_background_tile"),
                                    ProfileUseBackgroundImage = ReadSafe(d, "profile_use_background_image"),
                                    Notifications = ReadSafe(d, "notifications"),

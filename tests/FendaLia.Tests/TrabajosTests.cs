@@ -33,6 +33,12 @@ namespace FendaLia.Tests
             var mensajes = new TwitterReader().GetLatestMessages("Garvelix", 10, true);
             Assert.All(mensajes, m => Assert.Equal("Garvelix", m.User.ScreenName));
             Assert.Contains(mensajes, m => m.Message.Contains("<a href=\"http"));
+
+            // Una cuenta sin sitio ni imagen de fondo; su texto trae marcas y el mismo enlace dos veces.
+            TwitterStatus aviso = new TwitterReader().GetLatestMessages("GarvelixSoporte", 10, true).Single();
+            Assert.Null(aviso.User.Url);
+            Assert.StartsWith("Horario &lt;b&gt;nuevo&lt;/b&gt; de soporte &amp; guardias: <a href=\"http://www.garvelix.example/soporte\">", aviso.Message);
+            Assert.Equal(2, aviso.Message.Split(new[] { "<a href=" }, System.StringSplitOptions.None).Length - 1);
         }
 
         [Fact]
