@@ -1,5 +1,7 @@
 using System;
 using System.Configuration;
+using System.Security.Cryptography;
+using System.Text;
 namespace FendaLia.Clases
 {
     /// <summary>
@@ -540,15 +542,23 @@ namespace FendaLia.Clases
         {
             get
             {
-                // Stored in appSettings as a plain string value, like every other key in this
-                // file.
+                // Stored protected with DPAPI for the current user, in Base64. A value saved in
+                // plain text by an earlier version is read as it is, and protected on the next save.
                 if (Config.AppSettings.Settings["PKPassword"] == null)
                     Config.AppSettings.Settings.Add("PKPassword", "");
-                return Config.AppSettings.Settings["PKPassword"].Value;
+                string valor = Config.AppSettings.Settings["PKPassword"].Value;
+                try
+                {
+                    return valor == "" ? "" : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(valor), null, DataProtectionScope.CurrentUser));
+                }
+                catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+                {
+                    return valor;
+                }
             }
             set
             {
-                Config.AppSettings.Settings["PKPassword"].Value = value;
+                Config.AppSettings.Settings["PKPassword"].Value = value == "" ? "" : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
                 Save();
             }
         }
@@ -645,6 +655,11 @@ namespace FendaLia.Clases
                     Config.AppSettings.Settings.Add("TFD_RFCSolicitante", "");
                 if (Config.AppSettings.Settings["PKPassword"] == null)
                     Config.AppSettings.Settings.Add("PKPassword", "");
+                // The column lists take their defaults from their own getters.
+                if (Config.AppSettings.Settings["ColumnasGridArchivosTransmitidos"] == null)
+                    ColumnasGridArchivosTransmitidos = ColumnasGridArchivosTransmitidos;
+                if (Config.AppSettings.Settings["ColumnasGridHistorial"] == null)
+                    ColumnasGridHistorial = ColumnasGridHistorial;
                 // Only keys added above count as modified, so this save writes only new defaults
                 // and leaves existing values as they are.
                 Save();

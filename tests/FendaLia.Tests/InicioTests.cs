@@ -50,10 +50,14 @@ namespace FendaLia.Tests
         {
             AppConfig.Archivos_Imagen = true;
             AppConfig.ModoManual = true;
+            AppConfig.ColumnasGridArchivosTransmitidos = new[] { "Nombre_archivo", "Aduana" };
+            AppConfig.ColumnasGridHistorial = new[] { "Nombre_archivo", "Tiempo" };
+            AppConfig.PKPassword = "Llave.Privada7";
+            AppDomain.CurrentDomain.SetData("PKPassword", AppConfig.PKPassword);
         }
 
         [Fact]
-        public void Imagen_y_ModoManual_se_guardan_en_una_configuracion_nueva()
+        public void Imagen_ModoManual_columnas_y_contrasena_se_guardan_en_una_configuracion_nueva()
         {
             string archivo = Paths.EvriRiaConfigFilePath;
             string anterior = File.Exists(archivo) ? File.ReadAllText(archivo) : null;
@@ -65,6 +69,11 @@ namespace FendaLia.Tests
                 string texto = File.ReadAllText(archivo);
                 Assert.Contains("<add key=\"chk_Imagen\" value=\"True\" />", texto);
                 Assert.Contains("<add key=\"ModoManual\" value=\"True\" />", texto);
+                Assert.Contains("<add key=\"ColumnasGridArchivosTransmitidos\" value=\"Nombre_archivo,Aduana\" />", texto);
+                Assert.Contains("<add key=\"ColumnasGridHistorial\" value=\"Nombre_archivo,Tiempo\" />", texto);
+                // La contraseña de la llave privada no queda en claro, y se lee de vuelta.
+                Assert.DoesNotContain("Llave.Privada7", texto);
+                Assert.Equal("Llave.Privada7", dominio.GetData("PKPassword"));
             }
             finally
             {
