@@ -40,8 +40,8 @@ namespace FendaLia
 
             bool configImportada = false;
 
-            // Any failure in this block, such as a missing key or an unparsable flag, skips the
-            // remaining imports, including the database copy, and startup continues.
+            // Any failure in this block skips the remaining imports, including the database copy,
+            // and startup continues.
             try
             {
                 #region "Configuraciones de FendaLia 1.0"
@@ -54,18 +54,19 @@ namespace FendaLia
                     AppConfig.SisTrafico = configAntigua.getConfig("SisTrafico");
                     AppConfig.SisTraficoVersion = configAntigua.getConfig("SisTraficoVersion");
                     AppConfig.Patente = configAntigua.getConfig("UsuarioPatente");
-                    // Boolean.Parse accepts only "True" or "False", ignoring case and surrounding
-                    // spaces. Any other value throws.
-                    AppConfig.Archivos_m = Boolean.Parse(configAntigua.getConfig("chk_m"));
-                    AppConfig.Archivos_n = Boolean.Parse(configAntigua.getConfig("chk_n"));
-                    AppConfig.Archivos_EB = Boolean.Parse(configAntigua.getConfig("chk_EB"));
-                    AppConfig.Archivos_EA = Boolean.Parse(configAntigua.getConfig("chk_EA"));
-                    AppConfig.Archivos_d = Boolean.Parse(configAntigua.getConfig("chk_d"));
-                    AppConfig.Archivos_x = Boolean.Parse(configAntigua.getConfig("chk_x"));
-                    AppConfig.Archivos_e = Boolean.Parse(configAntigua.getConfig("chk_e"));
-                    AppConfig.Archivos_s = Boolean.Parse(configAntigua.getConfig("chk_s"));
-                    AppConfig.Archivos_COVE = Boolean.Parse(configAntigua.getConfig("chk_COVE"));
-                    AppConfig.Archivos_Trafico = Boolean.Parse(configAntigua.getConfig("chk_Trafico"));
+                    // Boolean.TryParse accepts only "True" or "False", ignoring case and surrounding
+                    // spaces. A missing or other value imports the flag as false.
+                    bool valor;
+                    AppConfig.Archivos_m = Boolean.TryParse(configAntigua.getConfig("chk_m"), out valor) && valor;
+                    AppConfig.Archivos_n = Boolean.TryParse(configAntigua.getConfig("chk_n"), out valor) && valor;
+                    AppConfig.Archivos_EB = Boolean.TryParse(configAntigua.getConfig("chk_EB"), out valor) && valor;
+                    AppConfig.Archivos_EA = Boolean.TryParse(configAntigua.getConfig("chk_EA"), out valor) && valor;
+                    AppConfig.Archivos_d = Boolean.TryParse(configAntigua.getConfig("chk_d"), out valor) && valor;
+                    AppConfig.Archivos_x = Boolean.TryParse(configAntigua.getConfig("chk_x"), out valor) && valor;
+                    AppConfig.Archivos_e = Boolean.TryParse(configAntigua.getConfig("chk_e"), out valor) && valor;
+                    AppConfig.Archivos_s = Boolean.TryParse(configAntigua.getConfig("chk_s"), out valor) && valor;
+                    AppConfig.Archivos_COVE = Boolean.TryParse(configAntigua.getConfig("chk_COVE"), out valor) && valor;
+                    AppConfig.Archivos_Trafico = Boolean.TryParse(configAntigua.getConfig("chk_Trafico"), out valor) && valor;
                 }
                 #endregion
 
@@ -136,11 +137,13 @@ namespace FendaLia
                             frm.ShowDialog();
                             if (frm.DialogResult == DialogResult.OK)
                                 Application.Run(new frmPrincipal());
+                            frm.Dispose();
                         }
                         else
                             Application.Run(new frmPrincipal());
                     }
                 }
+                frmLogin.Dispose();
             }
         }
     }

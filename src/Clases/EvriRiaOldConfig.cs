@@ -57,9 +57,8 @@ namespace FendaLia.Clases
 
         public bool UsuarioLogin
         {
-            // An empty or missing value makes bool.Parse throw, because getConfig returns "" on
-            // failure.
-            get { return bool.Parse(getConfig("UsuarioLogin")); }
+            // An empty or missing value, which getConfig gives as "", reads as false.
+            get { bool valor; return bool.TryParse(getConfig("UsuarioLogin"), out valor) && valor; }
             set { setConfig("UsuarioLogin", value.ToString()); }
         }
 
@@ -78,14 +77,16 @@ namespace FendaLia.Clases
         }
 
         /// <summary>
-        /// A missing key throws inside the try and the error is swallowed, so the key is never
-        /// created and nothing is saved.
+        /// A missing key is added with the value. A failed save is swallowed.
         /// </summary>
         public void setConfig(string Key, string Value)
         {
             try
             {
-                settings[Key].Value = Value;
+                if (settings[Key] == null)
+                    settings.Add(Key, Value);
+                else
+                    settings[Key].Value = Value;
                 config.Save(ConfigurationSaveMode.Modified);
                 // Refreshing the section makes later reads through ConfigurationManager see the
                 // saved value.

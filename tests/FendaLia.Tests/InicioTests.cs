@@ -20,7 +20,8 @@ namespace FendaLia.Tests
             string viejo = Paths.EvriRiaAppDataPath;
             Directory.CreateDirectory(viejo);
             string claves = "";
-            foreach (string chk in new[] { "chk_m", "chk_n", "chk_EB", "chk_EA", "chk_d", "chk_x", "chk_e", "chk_s", "chk_COVE", "chk_Trafico" })
+            // Una configuración sin chk_COVE: esa bandera queda en falso y lo demás se importa.
+            foreach (string chk in new[] { "chk_m", "chk_n", "chk_EB", "chk_EA", "chk_d", "chk_x", "chk_e", "chk_s", "chk_Trafico" })
                 claves += "<add key=\"" + chk + "\" value=\"" + (chk == "chk_n" ? "False" : "True") + "\"/>";
             File.WriteAllText(Path.Combine(viejo, "FendaLia.EXE.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>"
                 + "<add key=\"SisTrafico\" value=\"SisTrafico Pro\"/><add key=\"SisTraficoVersion\" value=\"4.2\"/><add key=\"UsuarioPatente\" value=\"3070\"/>"
@@ -43,6 +44,7 @@ namespace FendaLia.Tests
             Assert.Equal("3070", AppConfig.Patente);
             Assert.True(AppConfig.Archivos_Trafico);
             Assert.False(AppConfig.Archivos_n);
+            Assert.False(AppConfig.Archivos_COVE);
             Assert.Equal(importada.ID, new tblRutas(DBInfo.EvriRiaConnectionString).getRuta(importada.RutaOut).ID);
         }
 
