@@ -413,13 +413,12 @@ namespace FendaLia.Clases
                 message.IsBodyHtml = true;
                 message.BodyEncoding = Encoding.UTF8;
 
-                // Add parses To; a malformed address throws here, outside the try blocks.
-                message.To.Add(To);
                 message.Subject = Subject;
                 try
                 {
-                    // MailAddress throws FormatException on a malformed address; the user sees it
-                    // and the send is cancelled.
+                    // Add and MailAddress throw FormatException on a malformed address; the user
+                    // sees it and the send is cancelled.
+                    message.To.Add(To);
                     message.From = new MailAddress(From);
                 }
                 catch (Exception ex)

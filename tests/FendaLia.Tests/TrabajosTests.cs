@@ -23,6 +23,14 @@ namespace FendaLia.Tests
             string correo = File.ReadAllText(Directory.GetFiles(Path.Combine(Entorno.DatosServicios, "correo")).Last());
             Assert.Contains("prueba@garvelix.example", correo);
             Assert.Contains("soporte@soporte.example", correo);
+
+            // Un destino mal formado se avisa (el aviso se contesta con Aceptar) y el envío da false.
+            var aceptar = new Timer { Interval = 100 };
+            aceptar.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Modal) f.DialogResult = DialogResult.OK; };
+            aceptar.Start();
+            bool enviado = new Mail { To = "soporte sin arroba", Subject = "Otro", SmtpClient = mail.SmtpClient }.SendMessage();
+            aceptar.Stop();
+            Assert.False(enviado);
         }
 
         [Fact]
