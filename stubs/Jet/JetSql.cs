@@ -122,7 +122,7 @@ namespace Jet
             if (Es(nombre, "IIf"))
                 return "(CASE WHEN " + a[0] + " THEN " + a[1] + (a.Count > 2 ? " ELSE " + a[2] : "") + " END)";
             if (Es(nombre, "Now"))
-                return "datetime('now','localtime')";
+                return "(datetime('now','localtime'))";
             if (Es(nombre, "DateValue"))
                 return "jet_datevalue(" + a[0] + ")";
             // DateDiff('n', x, y): minutos enteros de x a y (límites de minuto cruzados, como Access)

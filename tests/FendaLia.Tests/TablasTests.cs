@@ -64,6 +64,8 @@ namespace FendaLia.Tests
         public void Archivo_alta_actualizacion_y_consultas()
         {
             Ruta r = Entorno.RutaNueva("tablas");
+            // Una base sin la tabla Archivos: el constructor la crea y la fecha de envío toma su valor por omisión.
+            new dbManager(DBInfo.EvriRiaConnectionString).Query("DROP TABLE Archivos");
             var archivos = new tblArchivos(DBInfo.EvriRiaConnectionString);
             var a = new Archivo { Nombre_archivo = "m3070001." + Entorno.DiaJuliano, Tipo_archivo = "pedimento", IdRuta = r.ID, Ruta = r,
                 Año = DateTime.Now.Year, Dia_juliano = Entorno.DiaJuliano, clave_prevalidador = "010", Aduana = "240" };

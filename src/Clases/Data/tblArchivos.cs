@@ -63,7 +63,7 @@ namespace FendaLia.Clases.Data {
                     + "ID COUNTER PRIMARY KEY NOT NULL, "
                     + "Nombre_archivo TEXT(255), "
                     + "Finalizado YESNO, "
-                    + "Fecha_transmitido DATETIME, "
+                    + "Fecha_transmitido DATETIME DEFAULT Now(), "
                     + "Usuario_transmitio TEXT(100), "
                     + "Idra TEXT(20), "
                     + "Respuesta_CAAAREM TEXT(50), "
@@ -83,6 +83,7 @@ namespace FendaLia.Clases.Data {
                     + "IntentosRespuesta INTEGER,"
                     + "clave_prevalidador TEXT(4))";
                 base.Query(Query);
+                campos = GetTableColumns(Tabla);
             }
             // An older schema held Nombre_archivo as 80 characters; widening it to 255 matches the
             // size that CREATE TABLE now uses.
@@ -291,15 +292,14 @@ namespace FendaLia.Clases.Data {
             string Respuesta_Aduanas_fecha, string Tipo_transmision, string ConError, string Ruta, string Origen, string Aduana, string Justificado, string SubTipo, string IntentosRespuesta, string Porcentaje, string clave_prevalidador)
         {
             Response resp = select();
-            // The update path only fires when more than one row comes back, and select filters by
-            // a unique ID. In practice the INSERT below always runs.
-            if (!resp.Error && resp.RecordSet.Rows.Count > 1)
+            // A row that already holds this ID is updated instead of inserted again.
+            if (!resp.Error && resp.RecordSet.Rows.Count >= 1)
                 return update(Nombre_archivo, Finalizado, Usuario_transmitio, Idra, Respuesta_CAAAREM, Respuesta_Aduanas,
                     Tipo_archivo, Año, Dia_juliano, Respuesta_CAAAREM_fecha, Respuesta_Aduanas_fecha, Tipo_transmision,
                     ConError, Ruta, Origen, Aduana, Justificado, SubTipo, IntentosRespuesta, Porcentaje, clave_prevalidador);
 
-            // Fecha_transmitido is not in this column list, so it is left to the column default in
-            // the database file.
+            // Fecha_transmitido is not in this column list, so it is left to the column default,
+            // Now(), in the database file and in the table that the constructor creates.
             string Query = "INSERT INTO " + Tabla + "(Nombre_archivo,Finalizado,Usuario_transmitio,Idra,Respuesta_CAAAREM,"
                 +"Respuesta_Aduanas,Tipo_archivo,Año,Dia_juliano,Respuesta_CAAAREM_fecha,Respuesta_Aduanas_fecha,Tipo_transmision,"
                 +"ConError,Ruta,Origen,Aduana,Justificado,SubTipo,IntentosRespuesta,Porcentaje,clave_prevalidador)"
