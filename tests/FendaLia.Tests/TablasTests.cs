@@ -31,17 +31,21 @@ namespace FendaLia.Tests
             Action<int> seleccionar = id => grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>()
                 .Single(f => Convert.ToInt32(f.Cells["ID"].Value) == id).Cells["Descripcion"];
 
+            var activaSalida = (CheckBox)Entorno.Privado(forma, "chkActivaOut");
             campo("txtDescripcion").Text = "tablas";
             campo("txtRutaOut").Text = "/tmp/fendalia-tablas";
+            activaSalida.Checked = false;
             boton("btnAgregar_Click");
             Ruta r = rutas.getRuta("/tmp/fendalia-tablas");
-            Assert.Contains(rutas.getRutasActivas(), x => x.ID == r.ID);
+            Assert.DoesNotContain(rutas.getRutasActivas(), x => x.ID == r.ID);
             Assert.Equal(2, grid.Rows.Count);
 
             seleccionar(r.ID);
             campo("txtDescripcion").Text = "Aduana 240";
             campo("txtRutaIn").Text = "/tmp/respuestas";
+            activaSalida.Checked = true;
             boton("btnModificar_Click");
+            Assert.Contains(rutas.getRutasActivas(), x => x.ID == r.ID);
             Ruta leida = rutas.getRuta(r.ID);
             Assert.Equal("Aduana 240", leida.Descripcion);
             Assert.Equal("/tmp/respuestas", leida.RutaIn);

@@ -103,7 +103,7 @@ namespace FendaLia.Clases.Data
         {
             setPK(id);
             Response r = select();
-            if (r.RecordSet.Rows.Count > 0) {
+            if (!r.Error && r.RecordSet.Rows.Count > 0) {
                 try {
                     return ToListRuta(r.RecordSet)[0];
                 }
@@ -140,12 +140,12 @@ namespace FendaLia.Clases.Data
             if (!r.Error && r.RecordSet.Rows.Count >= 1)
                 return update(Descripcion, ActivaOut, RutaOut, ActivaIn, RutaIn, Prevalidador);
             else {
-                // New routes are always stored with ActivaOut True regardless of input. ActivaIn
-                // is true for any non-empty text, even "false".
-                bool ActivaSalida = (ActivaIn != "" ? true : false);
+                // ActivaOut and ActivaIn are true for any non-empty text, even "false".
+                bool ActivaSalida = (ActivaOut != "" ? true : false);
+                bool ActivaEntrada = (ActivaIn != "" ? true : false);
                 Query = "INSERT INTO " + Tabla + "(Descripcion,ActivaOut,RutaOut,ActivaIn,RutaIn,Prevalidador)"
-                    + " VALUES ('" + Escapar(Descripcion) + "'," + true + ",'" + Escapar(RutaOut)
-                    + "'," + ActivaSalida + ",'" + Escapar(RutaIn) + "','" + Escapar(Prevalidador) + "')";
+                    + " VALUES ('" + Escapar(Descripcion) + "'," + ActivaSalida + ",'" + Escapar(RutaOut)
+                    + "'," + ActivaEntrada + ",'" + Escapar(RutaIn) + "','" + Escapar(Prevalidador) + "')";
                 return base.Query(Query);
             }
         }
