@@ -89,9 +89,8 @@ namespace FendaLia.Clases
 
                 ts = stopWatch.Elapsed;
                 Resultado[0] = trabajo;
-                // Only minutes and seconds are shown, so a run of 1 h 2 min 5 s is reported as
-                // "02:05".
-                Resultado[1] = String.Format("{0:00}:{1:00}", ts.Minutes, ts.Seconds);
+                // Whole minutes and seconds, so a run of 1 h 2 min 5 s is reported as "62:05".
+                Resultado[1] = String.Format("{0:00}:{1:00}", (int)ts.TotalMinutes, ts.Seconds);
 
                 e.Result = Resultado;
             }
