@@ -35,9 +35,8 @@ namespace FendaLia.Clases
             }
             else
             {
-                // An empty RutaIn falls back to the outgoing folder. A null RutaIn is not empty,
-                // so it is used as it is.
-                RutaFinal = tmpArchivo.Ruta.RutaIn != "" ? tmpArchivo.Ruta.RutaIn : tmpArchivo.Ruta.RutaOut;
+                // An empty or null RutaIn falls back to the outgoing folder.
+                RutaFinal = !String.IsNullOrEmpty(tmpArchivo.Ruta.RutaIn) ? tmpArchivo.Ruta.RutaIn : tmpArchivo.Ruta.RutaOut;
 
                 // The Contains checks stop the subfolder from being added twice when the
                 // configured path already ends in it. A path that merely contains that text
@@ -71,12 +70,16 @@ namespace FendaLia.Clases
 
                 if (RC.ArchivoCaaaremNombre != null)
                 {
-                    // Both branches call UpdateRespuestas with both replies, so when both arrive
-                    // the record is saved twice with the same data.
+                    // This branch saves only the association reply; the customs reply is saved by the
+                    // next branch once its file is written. A reply whose file could not be written
+                    // is dropped, so it is asked for again on the next pass.
                     bool success = CrearArchivo(RC.ArchivoCaaaremNombre, RutaFinal, StringEncoder.Base64Decode(RC.ArchivoContenido), true);
 
                     if (!success)
+                    {
                         Notifications.Add(NotificationType.Alert, "No se pudo escribir el archivo de respuesta " + RC.ArchivoCaaaremNombre + " en la ruta " + RutaFinal);
+                        RC = new RespuestaCaaarem();
+                    }
                     else
                     {
                         string mensaje = "Se obtuvo respuesta de archivo " + tmpArchivo.Nombre_archivo + " en la ruta " + RutaFinal + "\\" + RC.ArchivoCaaaremNombre;
@@ -85,7 +88,7 @@ namespace FendaLia.Clases
                         if (String.IsNullOrEmpty(tmpArchivo.Respuesta_CAAAREM))
                             Notifications.Add(NotificationType.Info, mensaje);
 
-                        UpdateRespuestas(tmpArchivo, RC, RA);
+                        UpdateRespuestas(tmpArchivo, RC, new GarvelixCore.GarvelixWS.RespuestaTransmision());
                     }
 
                 }
@@ -125,8 +128,9 @@ namespace FendaLia.Clases
         }
 
         /// <summary>
-        /// Merges the replies into the record: a null field keeps the stored value, except
-        /// ConError, which is always recalculated.
+        /// Merges the replies into the record: a null field keeps the stored value. ConError comes
+        /// from the association reply when there is one, and from the customs content for bancos,
+        /// avisos and recintof.
         /// </summary>
         private static void UpdateRespuestas(Data.Archivo tmpArchivo, RespuestaCaaarem RC, RespuestaTransmision RA)
         {
@@ -137,8 +141,9 @@ namespace FendaLia.Clases
             tmpArchivo.Respuesta_Aduanas = RA.ArchivoNombre != null ? RA.ArchivoNombre : tmpArchivo.Respuesta_Aduanas;
             tmpArchivo.Respuesta_CAAAREM_fecha = RC.ArchivoFechaRespuesta != null ? RC.ArchivoFechaRespuesta : tmpArchivo.Respuesta_CAAAREM_fecha;
             tmpArchivo.Respuesta_Aduanas_fecha = RA.ArchivoFechaRespuesta != null ? RA.ArchivoFechaRespuesta : tmpArchivo.Respuesta_Aduanas_fecha;
-            // Any value other than "0", including null, counts as an error.
-            tmpArchivo.ConError = RC.ConError == "0" ? false : true;
+            // Any value other than "0" counts as an error; with no association reply yet the stored
+            // flag is kept.
+            tmpArchivo.ConError = RC.ConError != null ? (RC.ConError == "0" ? false : true) : tmpArchivo.ConError;
 
             // For these types the error flag comes from the customs content and overrides the one
             // from the association. If RA has no content, this depends on what Base64Decode

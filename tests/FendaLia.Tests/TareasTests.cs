@@ -57,12 +57,22 @@ namespace FendaLia.Tests
             Assert.False(enviado.Finalizado);
             Assert.Empty(Listar(TipoTransmision.Manual));
 
+            // Si la respuesta del prevalidador no se puede escribir (una carpeta con su nombre), solo
+            // queda la de aduana y el archivo sigue pendiente; la siguiente vez llegan las dos.
+            string respuestas = Path.Combine(ruta.RutaOut, "Respuestas", "240");
+            Directory.CreateDirectory(Path.Combine(respuestas, nombre + ".val"));
+            Entorno.Correr(Tarea.Recibir, TipoTransmision.Manual);
+            Archivo pendiente = Guardado(nombre);
+            Assert.False(pendiente.Finalizado);
+            Assert.True(string.IsNullOrEmpty(pendiente.Respuesta_CAAAREM));
+            Assert.Equal(nombre + ".acu", pendiente.Respuesta_Aduanas);
+            Directory.Delete(Path.Combine(respuestas, nombre + ".val"));
+
             Entorno.Correr(Tarea.Recibir, TipoTransmision.Manual);
             Archivo respondido = Guardado(nombre);
             Assert.True(respondido.Finalizado);
             Assert.False(respondido.ConError);
             Assert.Equal(100, respondido.Porcentaje);
-            string respuestas = Path.Combine(ruta.RutaOut, "Respuestas", "240");
             Assert.True(File.Exists(Path.Combine(respuestas, respondido.Respuesta_CAAAREM)));
             Assert.Contains("ACEPTADO", File.ReadAllText(Path.Combine(respuestas, respondido.Respuesta_Aduanas)));
         }
