@@ -87,9 +87,10 @@ namespace FendaLia.Tests
                 + "<ValorUnitario>1.5</ValorUnitario><ValorTotal>15</ValorTotal><Moneda>USD</Moneda></Mercancia></Mercancias></Cove>");
             Escribir("cove_0002.xml", "<Cove><Patente>3070</Patente></Cove>");
             Escribir("ped_0000063.xml", "<Pedimento><Patente>3070</Patente><Numero>0000063</Numero></Pedimento>");
+            Escribir("ped_0000065.xml.xml", "<Pedimento><Patente>3070</Patente><Numero>0000065</Numero></Pedimento>");
 
             List<Archivo> lista = Listar(TipoTransmision.Manual);
-            Assert.Equal(3, lista.Count);
+            Assert.Equal(4, lista.Count);
             Entorno.Correr(Tarea.Transmitir, TipoTransmision.Manual, lista);
 
             Assert.True(Guardado("cove_0001.xml").Finalizado);
@@ -97,6 +98,8 @@ namespace FendaLia.Tests
             Assert.True(File.Exists(Path.Combine(ruta.RutaOut, "Respuestas", "cove_0002.err")));
             Assert.Equal("Trafico", Guardado("ped_0000063.xml").Tipo_archivo);
             Assert.NotEmpty(File.ReadAllText(Path.Combine(ruta.RutaOut, "Respuestas", "ped_0000063.err")).Trim());
+            // El acuse de "x.xml.xml" es "x.xml.err".
+            Assert.True(File.Exists(Path.Combine(ruta.RutaOut, "Respuestas", "ped_0000065.xml.err")));
         }
 
         [Fact]

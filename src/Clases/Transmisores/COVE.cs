@@ -93,9 +93,8 @@ namespace FendaLia.Clases.Transmisores
                         String rutaDestino = tmpArchivo.Ruta.RutaIn != "" ? tmpArchivo.Ruta.RutaIn : tmpArchivo.Ruta.RutaOut + "\\Respuestas";
                         if (!Directory.Exists(rutaDestino))
                             Directory.CreateDirectory(rutaDestino);
-                        // Replace swaps every occurrence of the extension text in the name, not
-                        // just the trailing one. For example, "a.xml.xml" becomes "a.err.err".
-                        String archivoErrorXML = tmpArchivo.Nombre_archivo.Replace(System.IO.Path.GetExtension(tmpArchivo.Nombre_archivo), ".err");
+                        // Only the trailing extension is swapped, so "a.xml.xml" becomes "a.xml.err".
+                        String archivoErrorXML = System.IO.Path.ChangeExtension(tmpArchivo.Nombre_archivo, ".err");
                         System.IO.File.WriteAllLines(rutaDestino + "\\" + archivoErrorXML, erroresXML_COVE);
                         Notifications.Add(NotificationType.Error, tmpArchivo.Nombre_archivo + " : XML MAL FORMADO, consulte el archivo de respuesta para más información");
                     }

@@ -98,9 +98,9 @@ namespace FendaLia.Clases.Transmisores
                     String rutaDestino = tmpArchivo.Ruta.RutaIn != "" ? tmpArchivo.Ruta.RutaIn : tmpArchivo.Ruta.RutaOut + "\\Respuestas";
                     if (!Directory.Exists(rutaDestino))
                         Directory.CreateDirectory(rutaDestino);
-                    // Uses the same extension replacement as COVE, so every occurrence of the
-                    // extension text in the name is replaced.
-                    String archivoErrorXML = tmpArchivo.Nombre_archivo.Replace(System.IO.Path.GetExtension(tmpArchivo.Nombre_archivo), ".err");
+                    // Only the trailing extension becomes ".err", as in COVE; a name without one
+                    // gets ".err" added.
+                    String archivoErrorXML = System.IO.Path.ChangeExtension(tmpArchivo.Nombre_archivo, ".err");
                     System.IO.File.WriteAllLines(rutaDestino + "\\" + archivoErrorXML, new String[]{respText});
                     Notifications.Add(NotificationType.Success, tmpArchivo.Nombre_archivo + " : Ha sido enviado");
                 }
