@@ -151,9 +151,16 @@ namespace FendaLia.Clases.Transmisores
             // Setting the resolver to null stops DTDs and external entities from being fetched
             // while the text is parsed.
             doc.XmlResolver = null;
-            // This load only checks well-formedness. Malformed XML throws out of this method and
-            // out of Enviar, instead of being added to the list.
-            doc.LoadXml(textoXML);
+            // This load only checks well-formedness. Malformed XML is the one error returned.
+            try
+            {
+                doc.LoadXml(textoXML);
+            }
+            catch (XmlException ex)
+            {
+                erroresXML_COVE.Add(string.Format("Line: {0}, Position: {1} \"{2}\"", ex.LineNumber, ex.LinePosition, ex.Message));
+                return erroresXML_COVE;
+            }
 
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.CloseInput = true;
