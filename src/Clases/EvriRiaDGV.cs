@@ -187,9 +187,9 @@ namespace FendaLia.Clases
         {
             base.OnCellDoubleClick(e);
 
-            // CurrentRow is null when nothing is selected, and the cast assumes the DataSource
-            // holds Archivo items.
-            Archivo arc = (Archivo)CurrentRow.DataBoundItem;
+            // CurrentRow is null when nothing is selected, and then nothing opens. The cast assumes
+            // the DataSource holds Archivo items.
+            Archivo arc = CurrentRow != null ? (Archivo)CurrentRow.DataBoundItem : null;
             if (arc != null)
             {
                 if (!string.IsNullOrEmpty(arc.Nombre_archivo)
@@ -376,13 +376,18 @@ namespace FendaLia.Clases
         }
 
         /// <summary>
-        /// Runs on the UI thread, so binding here is allowed. An exception in DoWork surfaces when
-        /// e.Result is read.
+        /// Runs on the UI thread, so binding here is allowed. An exception in DoWork is shown and
+        /// the grid keeps its rows.
         /// </summary>
         private void bwTablaArchivos_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            List<Archivo> Lista = (List<Archivo>)e.Result;
-            DataSource = Lista;
+            if (e.Error != null)
+                MessageBox.Show(e.Error.Message, "Error al consultar los archivos", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            else
+            {
+                List<Archivo> Lista = (List<Archivo>)e.Result;
+                DataSource = Lista;
+            }
             ((TabPage)Parent).Cursor = Cursors.Default;
         }
 
