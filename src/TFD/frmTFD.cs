@@ -343,8 +343,16 @@ namespace FendaLia.TFD
                 }
 
                 // ValidarXML refills the shared ListaErroresValidacionXML, so the count below
-                // reflects only the current file.
-                ValidarXML(RutaArchivo);
+                // reflects only the current file. A file that cannot be read or is not well-formed
+                // XML counts as one validation error.
+                try
+                {
+                    ValidarXML(RutaArchivo);
+                }
+                catch (Exception ex)
+                {
+                    ListaErroresValidacionXML.Add(ex.Message);
+                }
 
                 if (ListaErroresValidacionXML.Count == 0)
                 {
@@ -386,6 +394,10 @@ namespace FendaLia.TFD
                                                      + EscaparSQL(respuestaWebServicio.SatSeal) + "','000','" + EscaparSQL(respuestaWebServicio.CodEstatus) + "',false,'','"+
                                                      EscaparSQL(respuestaWebServicio.xml) + "','" + EscaparSQL(Path.GetFileName(RutaArchivo)) + "','" + md5 + "')";
                                 Response resp = Conexion.Query(SQLTimbrado);
+                                // The stamped XML is still written below, so the stamp is kept even
+                                // when its row could not be stored.
+                                if (resp.Error)
+                                    Notifications.Add(NotificationType.Error, Path.GetFileName(RutaArchivo) + " : no se pudo guardar el timbre " + respuestaWebServicio.UUID + " en la base de datos. " + resp.Mensaje);
                                 // When UpdateFile is set, the source file is overwritten with the
                                 // stamped XML. That changes its bytes, so its MD5 no longer
                                 // matches the stored one.
@@ -401,7 +413,8 @@ namespace FendaLia.TFD
                                     string RutaSalida = CarpetaTFDIn + "\\tfd_" + Path.GetFileName(RutaArchivo);
                                     File.WriteAllText(RutaSalida, respuestaWebServicio.xml);
                                 }
-                                Notifications.Add(NotificationType.Info, Path.GetFileName(RutaArchivo) + " : " + respuestaWebServicio.CodEstatus);
+                                if (!resp.Error)
+                                    Notifications.Add(NotificationType.Info, Path.GetFileName(RutaArchivo) + " : " + respuestaWebServicio.CodEstatus);
                             }
                             else
                             {
@@ -454,6 +467,8 @@ namespace FendaLia.TFD
         /// </summary>
         private void StampBW_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                Notifications.Add(NotificationType.Error, "Ocurrió un error al timbrar: " + e.Error.Message);
             Cursor = Cursors.Default;
             buttonGroupListaFacturas.Enabled = true;
             buttonGroupAcciones.Enabled = true;
@@ -467,7 +482,7 @@ namespace FendaLia.TFD
         /// </summary>
         private void CancelBW_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (StampBW.CancellationPending)
+            if (CancelBW.CancellationPending)
             {
                 e.Cancel = true;
                 Notifications.Add(NotificationType.Info, "Operación cancelada");
@@ -595,6 +610,8 @@ namespace FendaLia.TFD
         /// </summary>
         private void CancelBW_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                Notifications.Add(NotificationType.Error, "Ocurrió un error al cancelar: " + e.Error.Message);
             Cursor = Cursors.Default;
             buttonGroupListaFacturas.Enabled = true;
             buttonGroupAcciones.Enabled = true;

@@ -96,7 +96,11 @@ namespace FendaLia.Tests
         {
             AppConfig.TFD_UpdateFile = true;
             string valida = Factura("b.xml", "2"), invalida = Factura("c.xml", "3", false);
-            Timbrar(Abrir(), valida, invalida);
+            // Una factura que no es XML bien formado deja su .err y no detiene a las demás.
+            string rota = Path.Combine(Salida, "rota.xml");
+            File.WriteAllText(rota, "<cfdi:Comprobante");
+            Timbrar(Abrir(), rota, valida, invalida);
+            Assert.True(File.Exists(Path.Combine(Salida, "rota.err")));
             Assert.Contains("TimbreFiscalDigital", File.ReadAllText(valida));
             Assert.False(File.Exists(Path.Combine(Entrada, "tfd_b.xml")));
             Assert.True(File.Exists(Path.Combine(Salida, "c.err")));
