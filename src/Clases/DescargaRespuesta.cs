@@ -88,7 +88,7 @@ namespace FendaLia.Clases
                         if (String.IsNullOrEmpty(tmpArchivo.Respuesta_CAAAREM))
                             Notifications.Add(NotificationType.Info, mensaje);
 
-                        UpdateRespuestas(tmpArchivo, RC, new GarvelixCore.GarvelixWS.RespuestaTransmision());
+                        UpdateRespuestas(tmpArchivo, RC, new RespuestaTransmision());
                     }
 
                 }

@@ -394,10 +394,6 @@ namespace FendaLia.TFD
                                                      + EscaparSQL(respuestaWebServicio.SatSeal) + "','000','" + EscaparSQL(respuestaWebServicio.CodEstatus) + "',false,'','"+
                                                      EscaparSQL(respuestaWebServicio.xml) + "','" + EscaparSQL(Path.GetFileName(RutaArchivo)) + "','" + md5 + "')";
                                 Response resp = Conexion.Query(SQLTimbrado);
-                                // The stamped XML is still written below, so the stamp is kept even
-                                // when its row could not be stored.
-                                if (resp.Error)
-                                    Notifications.Add(NotificationType.Error, Path.GetFileName(RutaArchivo) + " : no se pudo guardar el timbre " + respuestaWebServicio.UUID + " en la base de datos. " + resp.Mensaje);
                                 // When UpdateFile is set, the source file is overwritten with the
                                 // stamped XML. That changes its bytes, so its MD5 no longer
                                 // matches the stored one.
@@ -413,7 +409,11 @@ namespace FendaLia.TFD
                                     string RutaSalida = CarpetaTFDIn + "\\tfd_" + Path.GetFileName(RutaArchivo);
                                     File.WriteAllText(RutaSalida, respuestaWebServicio.xml);
                                 }
-                                if (!resp.Error)
+                                // The stamped XML is written even when its row could not be stored, so
+                                // the stamp is kept; the failed insert is reported instead of success.
+                                if (resp.Error)
+                                    Notifications.Add(NotificationType.Error, Path.GetFileName(RutaArchivo) + " : no se pudo guardar el timbre " + respuestaWebServicio.UUID + " en la base de datos. " + resp.Mensaje);
+                                else
                                     Notifications.Add(NotificationType.Info, Path.GetFileName(RutaArchivo) + " : " + respuestaWebServicio.CodEstatus);
                             }
                             else
