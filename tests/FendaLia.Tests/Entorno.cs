@@ -133,6 +133,19 @@ namespace FendaLia.Tests
             }
         }
 
+        /// <summary>
+        /// Corre la acción contestando con respuesta cada formulario modal que abra (en Mono, los
+        /// MessageBox), como lo haría el usuario.
+        /// </summary>
+        public static void Contestando(DialogResult respuesta, Action accion)
+        {
+            var contestar = new System.Windows.Forms.Timer { Interval = 100 };
+            contestar.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Modal) f.DialogResult = respuesta; };
+            contestar.Start();
+            try { accion(); }
+            finally { contestar.Stop(); }
+        }
+
         public static object Privado(object obj, string miembro, params object[] args)
         {
             var t = obj.GetType();

@@ -53,12 +53,8 @@ namespace FendaLia.Tests
             Assert.Equal(2, grid.Rows.Count);
 
             // La confirmación de Eliminar (en Mono, un formulario modal) se contesta con Sí.
-            var contestar = new Timer { Interval = 100 };
-            contestar.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Modal) f.DialogResult = DialogResult.Yes; };
-            contestar.Start();
             seleccionar(r.ID);
-            boton("btnEliminar_Click");
-            contestar.Stop();
+            Entorno.Contestando(DialogResult.Yes, () => boton("btnEliminar_Click"));
             Assert.Null(rutas.getRuta(r.ID));
             Assert.Equal(1, grid.Rows.Count);
             forma.Close();

@@ -25,11 +25,8 @@ namespace FendaLia.Tests
             Assert.Contains("soporte@soporte.example", correo);
 
             // Un destino mal formado se avisa (el aviso se contesta con Aceptar) y el envío da false.
-            var aceptar = new Timer { Interval = 100 };
-            aceptar.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Modal) f.DialogResult = DialogResult.OK; };
-            aceptar.Start();
-            bool enviado = new Mail { To = "soporte sin arroba", Subject = "Otro", SmtpClient = mail.SmtpClient }.SendMessage();
-            aceptar.Stop();
+            bool enviado = true;
+            Entorno.Contestando(DialogResult.OK, () => enviado = new Mail { To = "soporte sin arroba", Subject = "Otro", SmtpClient = mail.SmtpClient }.SendMessage());
             Assert.False(enviado);
         }
 
