@@ -356,8 +356,8 @@ namespace FendaLia.Clases
         }
         public string SmtpClient
         {
-            get { return smtpClien; }
-            set { smtpClien = value; }
+            get { return smtpClient; }
+            set { smtpClient = value; }
         }
 
         #endregion
@@ -368,7 +368,7 @@ namespace FendaLia.Clases
         private string from = "";
         private string subject = "";
         private string body = "";
-        private string smtpClien = "";
+        private string smtpClient = "";
         private string userToken = "";
 
         #endregion
